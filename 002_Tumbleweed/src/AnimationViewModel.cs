@@ -679,7 +679,7 @@ namespace Tumbleweed
         var idx = SOUND_INDEX;
         // Index is copied because GetFilePath takes it by ref; the saved name comes from the
         // current index, and SOUND_INDEX is left unchanged here.
-        clp[COMMAND_LINE_ARGS.SET_SOUND] = new FileInfo(Tools.GetFilePath(ref idx, AvailableSounds, incl_root: false)).Name;
+        clp[COMMAND_LINE_ARGS.SET_SOUND] = new FileInfo(Tools.GetFilePath(ref idx, AvailableSounds, increment_on_success: false)).Name;
         }
       //
       if(FloorOffset != 0) { clp[COMMAND_LINE_ARGS.FLOOR_OFFSET] = string.Format("{0}", FloorOffset); }
@@ -691,7 +691,7 @@ namespace Tumbleweed
       {
       var idx = IMAGE_INDEX;
       // GetFilePath advances the index through ref, so each call moves to the next image.
-      ImagePath = Tools.GetFilePath(ref idx, AvailableImages, incl_root: true);
+      ImagePath = Tools.GetFilePath(ref idx, AvailableImages, increment_on_success: true);
       IMAGE_INDEX = idx;
       }
 
@@ -715,7 +715,7 @@ namespace Tumbleweed
       try
         {
         var idx = SOUND_INDEX;
-        CurrentSoundFile = Tools.GetFilePath(ref idx, AvailableSounds, incl_root: true);
+        CurrentSoundFile = Tools.GetFilePath(ref idx, AvailableSounds, increment_on_success: true);
         SOUND_INDEX = idx;
 
         if(string.IsNullOrEmpty(CurrentSoundFile)) { /* no sound */ return false; }
