@@ -20,7 +20,7 @@ namespace AnimationTest {
             // Subscribe before SetImage, because the window size and position are only pushed to
             // the window through this handler.
             VM.PropertyChanged += VM_PropertyChanged;
-            VM.SetImage("C:\\Users\\User\\Documents\\Visual Studio 2013\\Projects\\AnimationTest\\AnimationTest\\Sunset.png");
+            VM.SetImage(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Sunset.png"));
             VM.Start();
         }
 
