@@ -13,6 +13,10 @@ namespace Tumbleweed
 		public MainWindow()
 		{
 			this.InitializeComponent();
+#if DEBUG
+			// Opened before the view model, so the lines of Init and Start show too.
+			new DebugWindow().Show();
+#endif
 			// The view model becomes the data context before Start, so bindings can see it.
 			this.DataContext = VM = new AnimationViewModel(this);
 			VM.Start();

@@ -50,6 +50,11 @@ namespace Tumbleweed
         }
         #endregion
         #region Log methods
+        /// <summary>
+        /// Set by an open DebugWindow, which shows each formatted line; null while none is open.
+        /// </summary>
+        public static Action<string> LogLine;
+
         public static void Log(Exception ex)
         {
             if (ex == null)
@@ -65,6 +70,9 @@ namespace Tumbleweed
             // is.
             if (args != null && args.Length > 0)
                 txt = string.Format(txt, args);
+
+            if (LogLine != null)
+                LogLine(txt);
         } 
         #endregion 
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -25,6 +26,24 @@ namespace Tumbleweed.Tests
             foreach (var p in paths)
                 File.WriteAllText(p, "x");
             return paths;
+        }
+
+        [Fact]
+        public void Log_hands_each_formatted_line_to_the_open_debug_window()
+        {
+            var lines = new List<string>();
+            Tools.LogLine = lines.Add;
+            try
+            {
+                Tools.Log("Image set to: \"{0}\".", "a.png");
+                Tools.Log("{kept as it is}");
+            }
+            finally
+            {
+                Tools.LogLine = null;
+            }
+
+            Assert.Equal(new[] { "Image set to: \"a.png\".", "{kept as it is}" }, lines);
         }
 
         [Fact]
