@@ -641,8 +641,8 @@ namespace Tumbleweed
         // The longer image side is the base size h; the window is its diagonal, h*sqrt(2), so the
         // picture fits at any rotation. For h = 100 the window is about 141.4 wide.
         var h = Math.Ceiling(TheImage.Height > TheImage.Width ? TheImage.Height : TheImage.Width);
-        // FloorHeight is the unoffset floor; the offset is added only to the window, so bounces
-        // return to the raw floor.
+        // FloorHeight is the unoffset floor; the offset is added to the window, and bounces
+        // return to FloorHeight + FloorOffset.
         WindowTop = FloorHeight = area.Height - h;
         WindowTop += FloorOffset;
         //
@@ -676,10 +676,8 @@ namespace Tumbleweed
       if(IsMutedExplicit) { clp[COMMAND_LINE_ARGS.SET_SOUND] = MUTE_FLAG; }
       else
         {
-        var idx = SOUND_INDEX;
-        // Index is copied because GetFilePath takes it by ref; the saved name comes from the
-        // current index, and SOUND_INDEX is left unchanged here.
-        clp[COMMAND_LINE_ARGS.SET_SOUND] = new FileInfo(Tools.GetFilePath(ref idx, AvailableSounds, increment_on_success: false)).Name;
+        // The track playing now; SOUND_INDEX already points at the next one.
+        clp[COMMAND_LINE_ARGS.SET_SOUND] = new FileInfo(CurrentSoundFile).Name;
         }
       //
       if(FloorOffset != 0) { clp[COMMAND_LINE_ARGS.FLOOR_OFFSET] = string.Format("{0}", FloorOffset); }
@@ -769,7 +767,7 @@ namespace Tumbleweed
       FaderTimer.Tick += (o, e) =>
                          {
                          Opacity += delta;
-                         if(Opacity < 0 || Opacity >= 1) { FaderTimer.Stop(); }
+                         if(Opacity <= 0 || Opacity >= 1) { FaderTimer.Stop(); }
                          };
       FaderTimer.Start();
       }
@@ -785,7 +783,7 @@ namespace Tumbleweed
         BumpTimer.Stop();
         BumpTimer = null;
 
-        WindowTop = FloorHeight;
+        WindowTop = FloorHeight + FloorOffset;
         }
 
       // Random.Next excludes the upper bound, so the height is BumpMin to BumpMax-1 pixels.
@@ -797,9 +795,9 @@ namespace Tumbleweed
       BumpTimer.Tick += (o, e) =>
                            {
                            WindowTop += (ascending ? -BUMP_SPEED_RATE : BUMP_SPEED_RATE);
-                           if(ascending && WindowTop < FloorHeight - BumpHeight) { ascending = false; }
+                           if(ascending && WindowTop < FloorHeight + FloorOffset - BumpHeight) { ascending = false; }
                            //
-                           if(WindowTop >= FloorHeight) { BumpTimer.Stop(); }
+                           if(WindowTop >= FloorHeight + FloorOffset) { BumpTimer.Stop(); }
                            };
 
       BumpTimer.Start();

@@ -81,9 +81,9 @@ namespace Tumbleweed
     public string ToString(string key_seperator, string value_seperator)
       {
       var sb = new StringBuilder();
-      // Always writes the class separators, ignoring the parameters, so the output can be parsed
-      // back by the constructor.
-      foreach(var kvp in this) { sb.AppendFormat(" {0}{1}{2}{3}", CLP_KEY_SEP, kvp.Key, string.IsNullOrEmpty(kvp.Value) ? string.Empty : CLP_VAL_SEP, kvp.Value); }
+      // ToString() passes the class separators, so its output can be parsed back by the
+      // constructor.
+      foreach(var kvp in this) { sb.AppendFormat(" {0}{1}{2}{3}", key_seperator, kvp.Key, string.IsNullOrEmpty(kvp.Value) ? string.Empty : value_seperator, kvp.Value); }
       return sb.ToString().Trim();
       }
     #endregion

@@ -116,8 +116,8 @@ namespace Tumbleweed
             item_name = item_name.ToLower();
 
             int index;
-            // Returned indexes are positions in this lowercased, blank-free, de-duplicated list.
-            string[] all_items = (from s in item_list ?? new string[0] where !string.IsNullOrEmpty(s) select s.ToLower()).Distinct().ToArray();
+            // A lowercased copy that keeps every position, so returned indexes point into item_list.
+            string[] all_items = (from s in item_list select (s ?? string.Empty).ToLower()).ToArray();
 
             // Three passes in priority order: exact match, then a path ending in \name, then any
             // substring.

@@ -32,12 +32,13 @@ namespace Tumbleweed.Tests
         }
 
         [Fact]
-        public void ToString_is_read_back_by_the_constructor()
+        public void ToString_is_read_back_by_the_constructor_and_takes_given_separators()
         {
             var clp = new CommandLineDictionary("/P:a.png /RS /O:5");
 
             Assert.Equal("/P:a.png /RS /O:5", clp.ToString());
             Assert.Equal(clp, new CommandLineDictionary(clp.ToString()));
+            Assert.Equal("-P=a.png -RS -O=5", clp.ToString("-", "="));
         }
     }
 }

@@ -55,6 +55,8 @@ namespace Tumbleweed.Tests
             Assert.Equal(1, Tools.GetItemIndex("tumbleweed.png", items.Take(2).ToArray()));
             Assert.Equal(0, Tools.GetItemIndex("COMIC", items));
             Assert.Null(Tools.GetItemIndex("sunset", items));
+            // The index points into the given list, past blank and repeated entries.
+            Assert.Equal(3, Tools.GetItemIndex("b.png", new[] { "", @"c:\x\a.png", @"c:\x\A.png", @"c:\x\b.png" }));
         }
 
         [Fact]
