@@ -137,7 +137,7 @@ namespace AnimationTest {
             StoppingPoint = screen.Width;
             WindowLeft = StartingPoint;
             // Anchors the window to the bottom of the working area, which excludes the taskbar.
-            WindowTop = screen.Height - WindowDimensions;
+            WindowTop = screen.Bottom - WindowDimensions;
         }
 
         /// <summary>

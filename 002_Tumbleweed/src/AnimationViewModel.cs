@@ -643,7 +643,7 @@ namespace Tumbleweed
         var h = Math.Ceiling(TheImage.Height > TheImage.Width ? TheImage.Height : TheImage.Width);
         // FloorHeight is the unoffset floor; the offset is added to the window, and bounces
         // return to FloorHeight + FloorOffset.
-        WindowTop = FloorHeight = area.Height - h;
+        WindowTop = FloorHeight = area.Bottom - h;
         WindowTop += FloorOffset;
         //
         h = Math.Sqrt((h * h) + (h * h));
@@ -674,7 +674,7 @@ namespace Tumbleweed
       clp[COMMAND_LINE_ARGS.SET_PICTURE] = new FileInfo(ImagePath).Name;
       //
       if(IsMutedExplicit) { clp[COMMAND_LINE_ARGS.SET_SOUND] = MUTE_FLAG; }
-      else
+      else if(!string.IsNullOrEmpty(CurrentSoundFile))
         {
         // The track playing now; SOUND_INDEX already points at the next one.
         clp[COMMAND_LINE_ARGS.SET_SOUND] = new FileInfo(CurrentSoundFile).Name;
@@ -682,7 +682,8 @@ namespace Tumbleweed
       //
       if(FloorOffset != 0) { clp[COMMAND_LINE_ARGS.FLOOR_OFFSET] = string.Format("{0}", FloorOffset); }
 
-      File.WriteAllText(Path.Combine(Tools.AppRoot, SETTINGS_FILE), clp.ToString());
+      try { File.WriteAllText(Path.Combine(Tools.AppRoot, SETTINGS_FILE), clp.ToString()); }
+      catch(Exception ex) { Tools.Log(ex); }
       }
 
     private void SetAndIncrementImage()
