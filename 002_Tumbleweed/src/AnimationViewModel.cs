@@ -482,14 +482,14 @@ namespace Tumbleweed
       {
       // Horizontal motion pauses while the modal help box is open and resumes at the old speed;
       // spin and timers keep running.
-      var rd = HorizontalSpeed;
+      var speed = HorizontalSpeed;
       HorizontalSpeed = 0;
       MessageBox.Show(HelpText, "Tumbleweed Help");
-      HorizontalSpeed = rd;
+      HorizontalSpeed = speed;
       }
     //
     public void SetImageByName(string image_name) { IMAGE_INDEX = Tools.GetItemIndex(image_name, AvailableImages) ?? IMAGE_INDEX; }
-    public void SetSoundByName(string image_name) { SOUND_INDEX = Tools.GetItemIndex(image_name, AvailableSounds) ?? SOUND_INDEX; }
+    public void SetSoundByName(string sound_name) { SOUND_INDEX = Tools.GetItemIndex(sound_name, AvailableSounds) ?? SOUND_INDEX; }
     #endregion
 
     #region Internals
