@@ -415,23 +415,23 @@ namespace Tumbleweed
       switch(key_events.Key)
         {
         case Key.Left:
-          HorizontalSpeed -= HORIZONTAL_SPEED_RATE * 1;
+          HorizontalSpeed -= HORIZONTAL_SPEED_RATE;
           break;
 
         case Key.Right:
-          HorizontalSpeed += HORIZONTAL_SPEED_RATE * 1;
+          HorizontalSpeed += HORIZONTAL_SPEED_RATE;
           break;
 
         case Key.Down:
           // Screen Y grows downward, so Shift+Down lowers the window; FloorOffset tracks the same
           // shift so Reset and saved config keep it.
-          if(Keyboard.Modifiers == ModifierKeys.Shift) { WindowTop += ELEVATE_RATE * 1; FloorOffset += ELEVATE_RATE * 1; }
-          else { RotationDelta -= ROTATION_DELTA_RATE * 1; }
+          if(Keyboard.Modifiers == ModifierKeys.Shift) { WindowTop += ELEVATE_RATE; FloorOffset += ELEVATE_RATE; }
+          else { RotationDelta -= ROTATION_DELTA_RATE; }
           break;
 
         case Key.Up:
-          if(Keyboard.Modifiers == ModifierKeys.Shift) { WindowTop -= ELEVATE_RATE * 1; FloorOffset -= ELEVATE_RATE * 1; }
-          else { RotationDelta += ROTATION_DELTA_RATE * 1; }
+          if(Keyboard.Modifiers == ModifierKeys.Shift) { WindowTop -= ELEVATE_RATE; FloorOffset -= ELEVATE_RATE; }
+          else { RotationDelta += ROTATION_DELTA_RATE; }
           break;
 
         case Key.Space:
@@ -760,7 +760,7 @@ namespace Tumbleweed
       // At 0.015 per tick a full fade takes about 67 ticks; the timer stops once opacity reaches
       // either bound.
       var delta = 0.015;
-      if(fade_in) { delta *= 1; Opacity = 0; }
+      if(fade_in) { Opacity = 0; }
       else { delta *= -1; Opacity = 1; }
 
       FaderTimer = new DispatcherTimer();

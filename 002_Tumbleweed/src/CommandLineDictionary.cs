@@ -60,8 +60,7 @@ namespace Tumbleweed
               {
               // Surrounding quotes are stripped, so a quoted value with spaces survives, e.g.
               // "/P:\"a b.png\"" gives "a b.png".
-              var temp = string.Join(value_seperator, kvp.Skip(1)).Trim().TrimStart('\"');
-              val = temp.TrimEnd('\"');
+              val = string.Join(value_seperator, kvp.Skip(1)).Trim().TrimStart('\"').TrimEnd('\"');
               }
             ret[key] = val;
             }
